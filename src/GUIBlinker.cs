@@ -1,0 +1,49 @@
+using UnityEngine;
+
+public class GUIBlinker : MonoBehaviour {
+	
+	public float showDelay;
+	public float hideDelay;
+	private bool alwaysHidden;
+	private bool visible;
+	
+	void Start(){
+		visible = false;
+		SetAlwaysHidden(true);
+	}
+	
+	void Update(){
+	}
+	
+	/// <summary>
+	/// Hiding clears the text now; unhiding shows it and schedules the next toggle after showDelay.
+	/// </summary>
+	public void SetAlwaysHidden(bool value){
+		alwaysHidden = value;
+		visible = !value;
+		UpdateLabelText();
+		if(!alwaysHidden){
+			Invoke("Blink", showDelay);
+		}
+	}
+	
+	/// <summary>
+	/// Reschedules itself until alwaysHidden is set. The delay is chosen by whether the object is
+	/// active.
+	/// </summary>
+	private void Blink(){
+		if(!alwaysHidden){
+			visible = !visible;
+			UpdateLabelText();
+			if(this.gameObject.activeSelf){
+				Invoke("Blink", showDelay);
+			}else{
+				Invoke("Blink", hideDelay);
+			} 
+		}
+	}
+
+	private void UpdateLabelText() {
+		this.GetComponent<RHBLabelHelper>().SetUnicodeText(visible ? "مراجعة" : "");
+	}
+}
