@@ -226,7 +226,7 @@ public static class AppUtility {
 	/// Wraps the verse, then puts the verse number on its own first line and adds brace marks at
 	/// the start and end of the verse text. The extra line is counted in numLines.
 	/// </summary>
-	public static void SetAyaLabelHelperText(RHBLabelHelper ayaLabelHelper, string ayaText, int ayaNumber)
+	public static void SetAyaLabelHelperText(CYVEVEXLabelHelper ayaLabelHelper, string ayaText, int ayaNumber)
 	{
 		ayaLabelHelper.SetWrappedUnicodeText(ayaText, AyahContentsMaxLineLength, true);
 		var txt = ayaLabelHelper.GetComponent<UnityEngine.UI.Text>().text;
@@ -254,7 +254,7 @@ public static class AppUtility {
 	/// <summary>
 	/// Same layout as SetAyaLabelHelperText but only the closing mark is added.
 	/// </summary>
-	public static void SetAyaLabelHelperTextForAnsweredWords(RHBLabelHelper ayaLabelHelper, string ayaText, int ayaNumber) {
+	public static void SetAyaLabelHelperTextForAnsweredWords(CYVEVEXLabelHelper ayaLabelHelper, string ayaText, int ayaNumber) {
 		ayaLabelHelper.SetWrappedUnicodeText(ayaText, AyahContentsMaxLineLength, true);
 		var txt = ayaLabelHelper.GetComponent<UnityEngine.UI.Text>().text;
 		var firstNewLine = txt.IndexOf("\n");

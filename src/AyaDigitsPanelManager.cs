@@ -21,8 +21,8 @@ public class AyaDigitsPanelManager : MonoBehaviour {
 		// Equivalent to (ayaNumber%100)/10; 286 gives 8.
 		int digit2 = ((ayaNumber%100-ayaNumber%10)/10);
 		int digit3 = ayaNumber%10;
-		digitLabel1.GetComponent<RHBLabelHelper>().SetUnicodeText(System.Convert.ToString(digit1));
-		digitLabel2.GetComponent<RHBLabelHelper>().SetUnicodeText(System.Convert.ToString(digit2));
-		digitLabel3.GetComponent<RHBLabelHelper>().SetUnicodeText(System.Convert.ToString(digit3));
+		digitLabel1.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText(System.Convert.ToString(digit1));
+		digitLabel2.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText(System.Convert.ToString(digit2));
+		digitLabel3.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText(System.Convert.ToString(digit3));
 	}
 }

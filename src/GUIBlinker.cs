@@ -44,6 +44,6 @@ public class GUIBlinker : MonoBehaviour {
 	}
 
 	private void UpdateLabelText() {
-		this.GetComponent<RHBLabelHelper>().SetUnicodeText(visible ? "مراجعة" : "");
+		this.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText(visible ? "مراجعة" : "");
 	}
 }

@@ -28,7 +28,7 @@ public class InstructionsManager : MonoBehaviour {
 
     private void UpdateContentLabel()
     {
-        contentLabelObj.GetComponent<RHBLabelHelper>().SetWrappedUnicodeText(contentFullString, maxLineLength, false);
+        contentLabelObj.GetComponent<CYVEVEXLabelHelper>().SetWrappedUnicodeText(contentFullString, maxLineLength, false);
     }
 
     public void SetMaxLineLength(int length)
@@ -38,7 +38,7 @@ public class InstructionsManager : MonoBehaviour {
 
     public void SetTitle(string title)
     {
-        titleLabelObj.GetComponent<RHBLabelHelper>().SetUnicodeText(title);
+        titleLabelObj.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText(title);
     }
 
     public void RestContent()

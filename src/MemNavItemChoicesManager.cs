@@ -45,18 +45,18 @@ public class MemNavItemChoicesManager : MonoBehaviour {
         // title.
         if(GameManager.Instance().categorizeType == CategorizeType.ByDailyPlan)
         {
-            titleLabelObj.GetComponent<RHBLabelHelper>().SetUnicodeText("البرنامج اليومي");
+            titleLabelObj.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText("البرنامج اليومي");
         }
         else
         {
-            titleLabelObj.GetComponent<RHBLabelHelper>().SetUnicodeText(mni.Title);
+            titleLabelObj.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText(mni.Title);
         }
 
         // Sura numbers are 1-based and the name array is 0-based, so sura 1 maps to index 0.
-        fromSurLabelObj.GetComponent<RHBLabelHelper>().SetUnicodeText("سورة "
+        fromSurLabelObj.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText("سورة "
             + QuranArrayHelper.SURA_NAMES_AR[ar.startAyaInfo.suraNumber - 1]);
 
-        toSuraLabelObj.GetComponent <RHBLabelHelper>().SetUnicodeText("سورة "
+        toSuraLabelObj.GetComponent <CYVEVEXLabelHelper>().SetUnicodeText("سورة "
             + QuranArrayHelper.SURA_NAMES_AR[ar.endAyaInfo.suraNumber - 1]);
 
         fromAyaDigitsPanel.GetComponent<AyaDigitsPanelManager>().SetAyaNumber(ar.startAyaInfo.ayaNumber);

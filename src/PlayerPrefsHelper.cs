@@ -165,7 +165,7 @@ public static class PlayerPrefsHelper
 	/// </summary>
 	public static void SetString (string key, string str)
 	{
-		PlayerPrefs.SetString (key, str);
+		PersistentPlayerPrefs.SetString (key, str);
 	}
 
 	/// <summary>
@@ -173,7 +173,7 @@ public static class PlayerPrefsHelper
 	/// </summary>
 	public static string GetString (string key)
 	{
-		return PlayerPrefs.GetString (key);
+		return PersistentPlayerPrefs.GetString (key);
 	}
 
 	/// <summary>
@@ -181,7 +181,7 @@ public static class PlayerPrefsHelper
 	/// </summary>
 	public static void SetInt (string key, int num)
 	{
-		PlayerPrefs.SetInt (key, num);
+		PersistentPlayerPrefs.SetInt (key, num);
 	}
 	
 	/// <summary>
@@ -189,7 +189,7 @@ public static class PlayerPrefsHelper
 	/// </summary>
 	public static int GetInt (string key)
 	{
-		return PlayerPrefs.GetInt (key);
+		return PersistentPlayerPrefs.GetInt (key);
 	}
 	
 	/// <summary>
@@ -199,6 +199,6 @@ public static class PlayerPrefsHelper
 	/// <param name="key">The searched key.</param>
 	public static bool HasKey(string key)
 	{
-		return PlayerPrefs.HasKey(key);
+		return PersistentPlayerPrefs.HasKey(key);
 	}
 }

@@ -14,6 +14,35 @@ public struct AyaInfo
 }
 
 [Serializable]
+public struct AyaRange
+{
+	public AyaInfo startAyaInfo;
+	public AyaInfo endAyaInfo;
+}
+
+[Serializable]
+public struct QuranAya
+{
+	public AyaInfo ayaInfo;
+	public string ayaText;
+}
+
+[Serializable]
+public struct AyaWordMeaning
+{
+	public AyaInfo ayaInfo;
+	public string word;
+	public string wordMeaning;
+}
+
+[Serializable]
+public struct AyaTafseer
+{
+	public AyaInfo ayaInfo;
+	public string tafseer;
+}
+
+[Serializable]
 public struct TafseerDBInfo
 {
 	public string id;

@@ -25,13 +25,13 @@ public class QuranImageDownloader : MonoBehaviour
 	private void UpdatePagesDownloadProgressSliderValue() {
 		float value = 1.0f*(TOTAL_QURAN_PAGES-allPageNumbersStack.Count)/TOTAL_QURAN_PAGES;
         downloadProgressSliderObj.GetComponent<Slider>().value = value;
-		downloadProgressCaptionLabelObj.GetComponent<RHBLabelHelper>().SetUnicodeText("جاري تحميل صفحات القرآن ( "+(value*100).ToString("0.00")+" ٪ )");
+		downloadProgressCaptionLabelObj.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText("جاري تحميل صفحات القرآن ( "+(value*100).ToString("0.00")+" ٪ )");
 		sizeValueLabelObj.GetComponent<Text>().text = "("+ (value*TOTAL_IMAGES_SIZE_MB).ToString("0.0")+" MB of "+TOTAL_IMAGES_SIZE_MB.ToString("0.0")+" MB)";
 	}
 
 	private void UpdateDBDownloadProgressSliderValue(float progress) {
 		downloadProgressSliderObj.GetComponent<Slider>().value = progress;
-		downloadProgressCaptionLabelObj.GetComponent<RHBLabelHelper>().SetUnicodeText("جاري تحميل قاعدة البيانات ( "+(progress*100).ToString("0.00")+" ٪ )");
+		downloadProgressCaptionLabelObj.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText("جاري تحميل قاعدة البيانات ( "+(progress*100).ToString("0.00")+" ٪ )");
 		sizeValueLabelObj.GetComponent<Text>().text = "";
 	}
 
@@ -65,7 +65,7 @@ public class QuranImageDownloader : MonoBehaviour
 
 		int pageNumber = allPageNumbersStack.Pop();
 
-		if(!File.Exists(QuranImagesUtility.GetLocalPathForQuranPageImage(pageNumber))) {
+		if(!File.Exists(new Uri(QuranImagesUtility.GetLocalPathForQuranPageImage(pageNumber)).LocalPath)) {
 			WWW webSite = new WWW(QuranImagesUtility.GetURLForQuranPageImage(pageNumber));
 			
 			StartCoroutine(PageImageDownloadListener(webSite));
@@ -90,7 +90,7 @@ public class QuranImageDownloader : MonoBehaviour
             int pageNumber = QuranImagesUtility.GetQuranPageNumberFromURL(www.url);
 
             QuranImagesUtility.CreateMissingDirectoriesForQuranImages();
-            File.WriteAllBytes(QuranImagesUtility.GetLocalPathForQuranPageImage(pageNumber), www.bytes);
+            File.WriteAllBytes(new Uri(QuranImagesUtility.GetLocalPathForQuranPageImage(pageNumber)).LocalPath, www.bytes);
 			downloadedPages++;
          }
         else

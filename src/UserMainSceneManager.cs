@@ -31,9 +31,9 @@ public class UserMainSceneManager : MonoBehaviour {
 
         // The name comes from AllUserNames each time this scene wakes, so it shows the user chosen
         // in SelectUserName on return.
-        userNameButtonObj.GetComponent<RHBButtonHelper>().SetTitleUnicodeText(AllUserNames.GetCurrentUserName());
+        userNameButtonObj.GetComponent<CYVEVEXButtonHelper>().SetTitleUnicodeText(AllUserNames.GetCurrentUserName());
 
-        titleLabel.GetComponent<RHBLabelHelper>().SetUnicodeText(AllUserNames.GetCurrentUserName());
+        titleLabel.GetComponent<CYVEVEXLabelHelper>().SetUnicodeText(AllUserNames.GetCurrentUserName());
     }
 
     // Update is called once per frame
