@@ -126,7 +126,7 @@ public static class MemorizeNavigationItemFactory {
 	static void AddJuzRevisionItems(List<MemorizeNavigationItem> orgItems, List<MemorizeNavigationItem> result, int startItem, int endItem) {
 
 		// Integer division gives the first half the smaller share: for 23 pages, items 0 to 10 and
-		// then 11 to 22.
+		// then 11 to 22. A one-item block revises that item in both halves.
 		int pagesOfJuz = (endItem - startItem + 1);
 		MemorizeNavigationItem navItem;
 		int firstPageStartItem;
@@ -135,7 +135,7 @@ public static class MemorizeNavigationItemFactory {
 		// first half revision
 		navItem = new MemorizeNavigationItem();
 		firstPageStartItem = startItem;
-		firstPageEndItem = (startItem + pagesOfJuz/2 - 1);
+		firstPageEndItem = Mathf.Max(startItem, startItem + pagesOfJuz/2 - 1);
 		navItem.Title = "مراجعة النصف الأول من الجزء";
 		navItem.rangeOfAyas = GetMergedAyaRange(orgItems[firstPageStartItem], orgItems[firstPageEndItem]);
 		result.Add(navItem);
@@ -203,8 +203,7 @@ public static class MemorizeNavigationItemFactory {
 			} 
 		}
 
-		// A block shorter than 23 items at the end still gets the three half-revisions; a one-item
-		// block makes the first half end before it starts.
+		// A block shorter than 23 items at the end still gets the three half-revisions.
 		int res = orgItems.Count % MAX_PAGES_PER_JUZ;
 		if (res != 0) {
 

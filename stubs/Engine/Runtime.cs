@@ -29,7 +29,7 @@ namespace UnityEngine
         public static Action<GameObject> FieldObjectCreated;
         public static Action<Component> ComponentCreated;
         public static string CurrentScene { get; private set; }
-        public static bool QuitRequested { get; internal set; }
+        public static bool QuitRequested { get; set; }
         public static KeyCode? PressedKey;
 
         public static IEnumerable<GameObject> Objects { get { return objects.ToList(); } }
