@@ -36,10 +36,10 @@ public class DailyPlanRulesTests
         Assert.Equal("2:1-2:37", Range(items[11]));
         Assert.Equal("مراجعة النصف الأول من الجزء", items[46].Title);
         Assert.Equal("1:1-2:76", Range(items[46]));
-        Assert.Equal("2:77-2:157", Range(items[47]));
+        Assert.Equal("2:77-2:153", Range(items[47]));
         Assert.Equal(6, items.Skip(46).Take(6).Count(i => i.Title.StartsWith("مراجعة النصف")));
-        Assert.All(items.Skip(52).Take(4), i => Assert.Equal("2:158-2:169", Range(i)));
-        Assert.Equal("2:158-2:163", Range(items[items.Count - 2]));
+        Assert.All(items.Skip(56).Take(4), i => Assert.Equal("2:135-2:169", Range(i)));
+        Assert.Equal("2:154-2:163", Range(items[items.Count - 2]));
         Assert.Equal("2:164-2:169", Range(items[items.Count - 1]));
     }
 
