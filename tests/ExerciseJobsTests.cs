@@ -169,7 +169,7 @@ public class ExerciseJobsTests
             object asked = Game.Field<object>(manager, "currentUnderstandingQuestion");
             var answers = Game.Field<List<string>>(asked, "answers");
             int right = Game.Field<int>(asked, "correctAnswerIndex");
-            int aya = Game.Active<PostMemorizeManager>() == manager ? Game.Field<int>(manager, "currentAyaIndex") : -1;
+            int aya = Game.Field<int>(manager, "currentAyaIndex");
             Assert.InRange(answers.Count, 2, 4);
             Assert.Equal(answers.Count, answers.Distinct().Count());
             bool mistake = aya == 1 && Game.Field<List<AyaWordMeaning>>(manager, "currentAyaWordsMeanings").Count == 0;
