@@ -20,8 +20,7 @@ public class DailyPlanRulesTests
 
     static string Range(MemorizeNavigationItem item)
     {
-        var r = item.rangeOfAyas;
-        return r.startAyaInfo.suraNumber + ":" + r.startAyaInfo.ayaNumber + "-" + r.endAyaInfo.suraNumber + ":" + r.endAyaInfo.ayaNumber;
+        return Game.Format(item.rangeOfAyas);
     }
 
     [Fact]

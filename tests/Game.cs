@@ -79,6 +79,12 @@ public static class Game
         return Labels(objectName).FirstOrDefault();
     }
 
+    /// <summary>A range as SURA:AYA-SURA:AYA.</summary>
+    public static string Format(AyaRange r)
+    {
+        return r.startAyaInfo.suraNumber + ":" + r.startAyaInfo.ayaNumber + "-" + r.endAyaInfo.suraNumber + ":" + r.endAyaInfo.ayaNumber;
+    }
+
     public static string Fix(string text)
     {
         return ArabicSupport.ArabicFixer.Fix(text);

@@ -9,8 +9,7 @@ public class QuranArrayHelperTests
     static string Range(CategorizeType type, int index)
     {
         GameManager.Instance().categorizeType = type;
-        var range = QuranArrayHelper.GetAyaRangeFromGeneralIndex(index);
-        return range.startAyaInfo.suraNumber + ":" + range.startAyaInfo.ayaNumber + "-" + range.endAyaInfo.suraNumber + ":" + range.endAyaInfo.ayaNumber;
+        return Game.Format(QuranArrayHelper.GetAyaRangeFromGeneralIndex(index));
     }
 
     [Fact]
