@@ -506,6 +506,12 @@ void Start () {
 			HandleRevision();
 		}
 
+		// Still one past the last ayah here means the session has ended.
+		if (revisionAyahIndex == allAyasToMemorize.Length)
+		{
+			return;
+		}
+
 		PrepareCurrentAndPrevAyah();
 		PrepareCurrentAyahChoices();
 	}
@@ -595,10 +601,15 @@ void Start () {
 		}
 		else
 		{
-			// The ayah is revisited after the revision, so its words are removed here and counted
-			// again on that visit.
+			// Unless the last-ayah or buffer check above has marked the ayah as reached, it is
+			// revisited after the revision, so its words are removed here and counted again on
+			// that visit.
+			bool countedAgainOnRevisit = revisionAyahIndex > maxReachedAyahIndex && revisionAyahIndex > maxAyahIndexRevised;
 			StartRevision ((MemorizePhase)nextMemorizePhases.Peek ());
-			maxReachedWordsCountInPage -= newWordsInCurrentAyah;
+			if (countedAgainOnRevisit)
+			{
+				maxReachedWordsCountInPage -= newWordsInCurrentAyah;
+			}
 		}
 	}
 

@@ -86,13 +86,13 @@ public static class MemorizeNavigationItemFactory {
 			navigationItem.rangeOfAyas = QuranArrayHelper.GetAyaRangeFromGeneralIndex(generalIndex);
 			navigationItem.Title = GetNavigationItemTitle(navigationItem, categorizeType, generalIndex);
 			if (categorizeType == CategorizeType.ByDailyPlan) {
-				// Only the first and last pages are trimmed to the chosen start and end aya; with
-				// a one-page plan only the start is trimmed because the end check is an else
-				// branch.
+				// Only the first and last pages are trimmed to the chosen start and end aya; a
+				// one-page plan is trimmed at both ends.
 				if (generalIndex == startPage) {
 					navigationItem.rangeOfAyas.startAyaInfo.suraNumber = GameManager.Instance().currentUserInfo.DailyPlanStartSura;
 					navigationItem.rangeOfAyas.startAyaInfo.ayaNumber = GameManager.Instance().currentUserInfo.DailyPlanStartAya;
-				} else if (generalIndex == endPage) {
+				}
+				if (generalIndex == endPage) {
 					navigationItem.rangeOfAyas.endAyaInfo.suraNumber = GameManager.Instance().currentUserInfo.DailyPlanEndSura;
 					navigationItem.rangeOfAyas.endAyaInfo.ayaNumber = GameManager.Instance().currentUserInfo.DailyPlanEndAya;
 				}

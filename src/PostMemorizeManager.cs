@@ -768,6 +768,7 @@ public class PostMemorizeManager : MonoBehaviour
             else
             {
                 currentAyaIndex = 0;
+                SetListiningPhaseToFirstTime();
                 UpdateQuranContentUI();
                 ProcessCurrentAya();
             }

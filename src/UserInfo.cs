@@ -229,9 +229,6 @@ public class UserInfo
 		{
 			LoadDefaultUserSettings();
 		}
-		
-		// hardcode*********************************
-		memorizeSpeed = 28;
 	}
 
 	public void SetMemorizeSpeed(int speed)

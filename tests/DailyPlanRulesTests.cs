@@ -58,7 +58,7 @@ public class DailyPlanRulesTests
     {
         var items = Plan(604, 604, 112, 1, 114, 3);
         Assert.Equal(1 * 2 + 4 + 6, items.Count);
-        Assert.All(items.Skip(6), i => Assert.Equal("112:1-114:6", Range(i)));
+        Assert.All(items.Skip(6), i => Assert.Equal("112:1-114:3", Range(i)));
     }
 
     [Fact]

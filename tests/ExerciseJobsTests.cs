@@ -38,7 +38,7 @@ public class ExerciseJobsTests
             if (!Visible("choicesPanel")) { Game.Do("wait 0.5"); continue; }
             if (Game.Field<int>(manager, "currentAyahWordIndex") == 0)
                 starts.Add(Game.Field<int>(manager, "revisionAyahIndex") + " " + Game.Field<Stack>(manager, "nextMemorizePhases").Peek().ToString().Replace("MemorizePhase", ""));
-            AnswerWord(true);
+            Assert.DoesNotContain("Exception", AnswerWord(true));
         }
         return starts;
     }
@@ -69,7 +69,7 @@ public class ExerciseJobsTests
         AnswerWord(true);
         AnswerWord(false);
         Assert.Equal("28", Game.Label("currentSpeedLabel"));
-        Game.Do("wait 0.3");
+        Game.Do("wait 0.4");
         var manager = Game.Active<MemorizeManager>();
         Assert.Equal(0, Game.Field<int>(manager, "currentAyahWordIndex"));
         Assert.Equal(0, Game.Field<int>(manager, "revisionAyahIndex"));
@@ -90,6 +90,16 @@ public class ExerciseJobsTests
         Assert.Contains("0 QPageRevision", starts);
         Assert.Contains("0 HPageRevision", starts);
         Assert.Equal("MemNavItemChoices", Host.CurrentScene);
+    }
+
+    [Fact]
+    public void AQuarterPageIsRevisedWhenItsWordsAreReachedEvenWithBufferRevisions()
+    {
+        Game.Launch("QuranNavigationTypes", "call MemorizeNavigationTypesManager.ByJuzButtonTapped", "wait 0.2", "click 29", "wait 0.2");
+        GameManager.Instance().currentUserInfo.SetMemorizeSpeed(15);
+        Game.Do("call MemNavItemChoicesManager.MemorizeButtonTapped", "wait 0.1");
+        var starts = MemorizeToTheEnd();
+        Assert.InRange(starts.IndexOf("0 QPageRevision"), 0, starts.IndexOf("9 FirstTime"));
     }
 
     [Fact]
@@ -207,8 +217,8 @@ public class ExerciseJobsTests
         PlayerPrefsHelper.SetMaxAyaRepeatCountForListening(2);
         PlayerPrefsHelper.SetMaxConsecutiveAyaRepeatCountForListening(2);
         Game.Relaunch("QuranNavigationTypes", "call MemorizeNavigationTypesManager.BySuraButtonTapped", "wait 0.2", "click 111", "wait 0.2");
-        var output = Game.Do("call MemNavItemChoicesManager.ListeningButtonTapped", "wait 29");
-        Assert.Equal(new[] { 1, 1, 2, 2, 1, 2, 3, 3, 2, 3, 4, 4, 3, 4, 1 }, PlayedAyas(output));
+        var output = Game.Do("call MemNavItemChoicesManager.ListeningButtonTapped", "wait 33");
+        Assert.Equal(new[] { 1, 1, 2, 2, 1, 2, 3, 3, 2, 3, 4, 4, 3, 4, 1, 1, 2 }, PlayedAyas(output));
     }
 
     [Fact]

@@ -13,7 +13,6 @@ public static class Game
     /// <summary>A new launch at the scene, with no saved settings, then the commands.</summary>
     public static string Launch(string scene, params string[] commands)
     {
-        TestSetup.EnsureQuranDb();
         foreach (var file in Directory.GetFiles(Application.persistentDataPath).Where(f => !f.EndsWith("quran.db")))
             File.Delete(file);
         foreach (var dir in Directory.GetDirectories(Application.persistentDataPath).Concat(Directory.GetDirectories(Application.streamingAssetsPath)))
@@ -24,6 +23,7 @@ public static class Game
     /// <summary>A launch at the scene that keeps what earlier runs saved.</summary>
     public static string Relaunch(string scene, params string[] commands)
     {
+        TestSetup.EnsureQuranDb();
         var manager = GameManager.Instance();
         manager.scenesStack.Clear();
         manager.lastSceneIsPoppedByBackButton = false;

@@ -117,6 +117,16 @@ public class NavigationJobsTests
     }
 
     [Fact]
+    public void AOnePagePlanChosenInTheSettingsEndsAtItsEndAya()
+    {
+        Game.Launch("MainMenu", "call MainMenu.StartButtonClick", "wait 0.2", "call UserMainSceneManager.SettingsButtonClick", "wait 0.3",
+            "call UserSettingsManager.SelectStartSuraButtonClick", "wait 0.2", "click 111", "wait 0.2", "call UserSettingsManager.SelectEndSuraButtonClick", "wait 0.2", "click 112", "wait 0.2",
+            "key Escape", "wait 0.2", "call UserMainSceneManager.ContinueButtonClick", "wait 0.2", "call MemorizeNavigationTypesManager.ByDailyPlanButtonTapped", "wait 0.2", "click 0", "wait 0.2");
+        Assert.Equal(Game.Fix("سورة الفلق"), Game.Label("toSuraLabelObj"));
+        Assert.Equal(new[] { "1", "5" }, Game.Labels("digitLabel3"));
+    }
+
+    [Fact]
     public void ItemChoicesShowTheRangeAndOpenTheFourExercises()
     {
         Game.Launch("QuranNavigationTypes", "call MemorizeNavigationTypesManager.ByJuzButtonTapped", "wait 0.2", "click 29", "wait 0.2");

@@ -41,6 +41,7 @@ public class SettingsJobsTests
 
         Game.Relaunch("MainMenu", "call MainMenu.StartButtonClick", "wait 0.2", "call UserMainSceneManager.SettingsButtonClick", "wait 0.3");
         user = GameManager.Instance().currentUserInfo;
+        Assert.Equal("30", Game.Label("speedValueLabelObj"));
         Assert.False(Game.Object("reciterSettingsEnableToggle").GetComponent<Toggle>().isOn);
         Assert.False(user.ShouldPlayMissingAyahOnline());
         Assert.True(Game.Object("weekendOffToggleObj").GetComponent<Toggle>().isOn);
