@@ -12,7 +12,13 @@ public class ExerciseJobsTests
 {
     static void OpenSura(int sura, string exercise, int speed = 28)
     {
-        Game.Launch("QuranNavigationTypes", "call MemorizeNavigationTypesManager.BySuraButtonTapped", "wait 0.2", "click " + (sura - 1), "wait 0.2");
+        OpenItem("BySura", sura - 1, exercise, speed);
+    }
+
+    /// <summary>Opens the item of the navigation list and its exercise at the speed.</summary>
+    static void OpenItem(string list, int item, string exercise, int speed)
+    {
+        Game.Launch("QuranNavigationTypes", "call MemorizeNavigationTypesManager." + list + "ButtonTapped", "wait 0.2", "click " + item, "wait 0.2");
         GameManager.Instance().currentUserInfo.SetMemorizeSpeed(speed);
         Game.Do("call MemNavItemChoicesManager." + exercise + "ButtonTapped", "wait 0.1");
     }
@@ -95,9 +101,7 @@ public class ExerciseJobsTests
     [Fact]
     public void AQuarterPageIsRevisedWhenItsWordsAreReachedEvenWithBufferRevisions()
     {
-        Game.Launch("QuranNavigationTypes", "call MemorizeNavigationTypesManager.ByJuzButtonTapped", "wait 0.2", "click 29", "wait 0.2");
-        GameManager.Instance().currentUserInfo.SetMemorizeSpeed(15);
-        Game.Do("call MemNavItemChoicesManager.MemorizeButtonTapped", "wait 0.1");
+        OpenItem("ByJuz", 29, "Memorize", 15);
         var starts = MemorizeToTheEnd();
         Assert.InRange(starts.IndexOf("0 QPageRevision"), 0, starts.IndexOf("9 FirstTime"));
     }
