@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 using System.Text;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Collections.Generic;
 
 /// <summary>
 /// Static wrapper over PlayerPrefs; every getter returns a fixed default when its key is absent, so
@@ -29,8 +31,24 @@ public static class PlayerPrefsHelper
 		SetEnvironmentVariables();
 		
 		BinaryFormatter bFormatter = new BinaryFormatter();
+		bFormatter.Binder = new StoredTypesBinder();
 		MemoryStream mStream = new MemoryStream(Convert.FromBase64String(data));
 		return bFormatter.Deserialize(mStream);
+	}
+
+	/// <summary>
+	/// Binds only the types that SetObject stores (the user names list and UserInfo); stored data
+	/// naming any other type is refused.
+	/// </summary>
+	class StoredTypesBinder : SerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName);
+			if (type != typeof(UserInfo) && type != typeof(List<string>))
+				throw new SerializationException("Type not stored in preferences: " + typeName);
+			return type;
+		}
 	}
 
 	public static void SetObject(string key, System.Object obj)

@@ -52,6 +52,11 @@ public class QuranImageDownloader : MonoBehaviour
 
 	private void DownloadPageOrderer()
 	{
+		// A stopped download orders no more pages; StartDownload starts it again.
+		if(downloadStopped) {
+			return;
+		}
+
 		if(allPageNumbersStack.Count > 0 && currentParallelDownloads <= MAX_PARALLEL_DOWNLOADS) {
 			PopAndDownloadPage();
 		}
@@ -73,7 +78,9 @@ public class QuranImageDownloader : MonoBehaviour
 		}
 		else {
 			downloadedPages++;
-			PopAndDownloadPage();
+			if(allPageNumbersStack.Count > 0) {
+				PopAndDownloadPage();
+			}
 		}
 	}
 
@@ -99,6 +106,7 @@ public class QuranImageDownloader : MonoBehaviour
             StopDownload();
         }
 
+		www.Dispose();
 		currentParallelDownloads--;
     }
 
@@ -112,10 +120,8 @@ public class QuranImageDownloader : MonoBehaviour
 			yield return contentVersionFetcher;
 			
 			//If URL fetch succeeded    
-			if (String.IsNullOrEmpty(contentVersionFetcher.error))
+			if (String.IsNullOrEmpty(contentVersionFetcher.error) && Int32.TryParse(contentVersionFetcher.text, out latestContentVersion))
 			{
-				latestContentVersion = Convert.ToInt32(contentVersionFetcher.text);
-
 				if(latestContentVersion > currentContentVersion || !File.Exists(QuranDBConnect.QuranDBUnCompressedLocalPath)){
 
 					downloadProgressCaptionLabelObj.SetActive(true);

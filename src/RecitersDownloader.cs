@@ -107,6 +107,7 @@ public class RecitersDownloader : MonoBehaviour {
 			// stop.
 			StopDownload();
 		}
+		www.Dispose();
 
 		// The next step always runs after a 0.3 second pause, whether the request succeeded or
 		// failed.

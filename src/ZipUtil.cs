@@ -24,7 +24,7 @@ public class ZipUtil {
 	public static bool DecompressFile(string sDir, GZipStream zipStream, ProgressDelegate progress) {
 		//Decompress file name
 		byte[] bytes = new byte[sizeof(int)];
-		int Readed = zipStream.Read(bytes, 0, sizeof(int));
+		int Readed = zipStream.ReadAtLeast(bytes, sizeof(int), false);
 		if (Readed < sizeof(int))
 			return false;
 		
@@ -33,7 +33,7 @@ public class ZipUtil {
 		StringBuilder sb = new StringBuilder();
 		for (int i = 0; i < iNameLen; i++)
 		{
-			zipStream.Read(bytes, 0, sizeof(char));
+			zipStream.ReadExactly(bytes, 0, sizeof(char));
 			char c = BitConverter.ToChar(bytes, 0);
 			sb.Append(c);
 		}
@@ -43,11 +43,11 @@ public class ZipUtil {
 		
 		//Decompress file content
 		bytes = new byte[sizeof(int)];
-		zipStream.Read(bytes, 0, sizeof(int));
+		zipStream.ReadExactly(bytes, 0, sizeof(int));
 		int iFileLen = BitConverter.ToInt32(bytes, 0);
 		
 		bytes = new byte[iFileLen];
-		zipStream.Read(bytes, 0, bytes.Length);
+		zipStream.ReadExactly(bytes, 0, bytes.Length);
 		
 		string sFilePath = GetPathInsideDirectory(sDir, sFileName);
 		string sFinalDir = Path.GetDirectoryName(sFilePath);
@@ -103,11 +103,17 @@ public class ZipUtil {
 		using (var ms = new MemoryStream(zipFileData))
 		{
 			ms.Seek(0, SeekOrigin.Begin);
-			var zf = new ZipFile(ms);
+			using var zf = new ZipFile(ms);
 
 			foreach (ZipEntry zipEntry in zf)
 			{
 				var entryFileName = GetPathInsideDirectory(targetDirectory,zipEntry.Name);
+				string entryDir = Path.GetDirectoryName(entryFileName);
+				if (!Directory.Exists(entryDir))
+					Directory.CreateDirectory(entryDir);
+				// A folder entry only makes its folder.
+				if (zipEntry.IsDirectory)
+					continue;
 
 				if(File.Exists(entryFileName))
 					File.Delete(entryFileName);
@@ -116,7 +122,7 @@ public class ZipUtil {
 				{
 					if (zipEntry.Size > 0)
 					{
-						var zipStream = zf.GetInputStream(zipEntry);
+						using var zipStream = zf.GetInputStream(zipEntry);
 						var buffer = new byte[bufferSize];
 						int read;
 						while ((read = zipStream.Read(buffer, 0, bufferSize)) > 0)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,6 +64,9 @@ public class NavigationJobsTests
         Assert.True(GameManager.Instance().currentUserInfo.WeekendOffEnabled);
         Game.Do("call UserMainSceneManager.userNameButtonClick", "wait 0.5", "click 0");
         Assert.False(GameManager.Instance().currentUserInfo.WeekendOffEnabled);
+
+        PlayerPrefsHelper.SetObject(AllUserNames.GetCurrentUserNameKey(), new List<int> { 1 });
+        Assert.Throws<SerializationException>(() => PlayerPrefsHelper.GetObject(AllUserNames.GetCurrentUserNameKey()));
     }
 
     [Fact]
