@@ -28,14 +28,14 @@ public class GUIBlinker : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Reschedules itself until alwaysHidden is set. The delay is chosen by whether the object is
-	/// active.
+	/// Reschedules itself until alwaysHidden is set. The delay is chosen by whether the text is
+	/// shown.
 	/// </summary>
 	private void Blink(){
 		if(!alwaysHidden){
 			visible = !visible;
 			UpdateLabelText();
-			if(this.gameObject.activeSelf){
+			if(visible){
 				Invoke("Blink", showDelay);
 			}else{
 				Invoke("Blink", hideDelay);

@@ -26,7 +26,6 @@ public sealed class GameManager: ScriptableObject
 	private GameManager() {
 		this.selectedUserNameIndex = 0;
 		this.considerUserReciter = false;
-		this.config = new Config ();
 		this.quranDB = new QuranDBConnect();
 		this.currentUserInfo = new UserInfo();
 		this.dailyPlanUserSelectingType = DailyPlanUserSelectingType.UserSelectingStartSura; 
@@ -70,6 +69,8 @@ public sealed class GameManager: ScriptableObject
 	
 	void Awake() {
 		DontDestroyOnLoad(this);
+		// Config reads the screen size, which the engine allows from Awake but not from a constructor.
+		this.config = new Config ();
 	}
 
     /// <summary>

@@ -62,6 +62,8 @@ public class SideMenuManager : MonoBehaviour {
 		// first.
 		this.levelLoaderPanelObj = levelLoader;
 		isSideMenuVisible = !isSideMenuVisible;
+		// A fade still running the other way stops here; the new one goes on from its alpha.
+		CancelInvoke();
 
 
 		if (isSideMenuVisible)
@@ -138,8 +140,7 @@ public class SideMenuManager : MonoBehaviour {
 		currentBgAlpha -= 0.05f;
 		ApplyCurrentAlpha();
 		
-		// Stops once the alpha reaches zero or just below it, then hides the menu;
-		// ShowHideSideMenu doesn't cancel a fade already running in the other direction.
+		// Stops once the alpha reaches zero or just below it, then hides the menu.
 		if(currentBgAlpha > 0)
 		{
 			Invoke("DecreaseBgAlpha", 0.02f);

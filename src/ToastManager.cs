@@ -31,7 +31,8 @@ public class ToastManager : MonoBehaviour {
 	/// </summary>
 	public void HideAfter(float seconds)
 	{
-		/*Invoke that will call HideSelf function after the given seconds*/
+		/*Invoke that will call HideSelf function after the given seconds, in place of an earlier one*/
+		CancelInvoke ("HideSelf");
 		Invoke ("HideSelf",seconds);
 
 	}

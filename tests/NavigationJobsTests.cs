@@ -162,6 +162,9 @@ public class NavigationJobsTests
             Assert.True(Game.Object("sideMenuPanelPrefab").activeSelf);
             Assert.Contains("scene " + scene + "\n", Game.Do("call SideMenuManager." + button));
         }
+        Open("QuranNavigationTypes");
+        Game.Do("call MemorizeNavigationTypesManager.BackButtonTapped", "call MemorizeNavigationTypesManager.BackButtonTapped", "wait 1");
+        Assert.False(Game.Object("sideMenuPanelPrefab").activeSelf);
 
         Game.Relaunch("MainMenu", "call MainMenu.StartButtonClick", "wait 0.2", "call UserMainSceneManager.ContinueButtonClick", "wait 0.2");
         GameManager.Instance().PushScene("QuranNavigationTypes");

@@ -146,6 +146,16 @@ namespace UnityEngine
             Host.invokes.Add(new Host.PendingInvoke { target = this, method = methodName, due = Time.time + time, order = Host.invokeOrder++ });
         }
 
+        public void CancelInvoke()
+        {
+            Host.invokes.RemoveAll(i => i.target == this);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            Host.invokes.RemoveAll(i => i.target == this && i.method == methodName);
+        }
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Host.StartRoutine(this, routine);
