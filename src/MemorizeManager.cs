@@ -89,7 +89,7 @@ public class MemorizeManager : MonoBehaviour {
 	private Stack nextMemorizePhases;
 	private MemorizePhase lastAyahMemorizePhase;
 
-	int maxReachedWordsCountInPage, lastQPageWordCount, lastHPageWordCount, lastFullPageWordCount;
+	int maxReachedWordsCountInPage, lastQPageWordCount, lastHPageWordCount, lastFullPageWordCount, lastQHizbWordCount;
 
 	//the range of ayahs to be revised currently.
 	int revisionAyahStartIndex;
@@ -123,6 +123,7 @@ void Start () {
 		lastQPageWordCount = 0;
 		lastHPageWordCount = 0;
 		lastFullPageWordCount = 0;
+		lastQHizbWordCount = 0;
 		currQuarterStartAyahIndex = 0;
 		currHalfPageAyahStartIndex = 0;
 		currPageStartAyahIndex = 0;
@@ -692,12 +693,12 @@ void Start () {
 	}
 	
 	/// <summary>
-	/// Measured from lastFullPageWordCount, which both full page and quarter hizb revisions reset.
+	/// Measured from lastQHizbWordCount, which only quarter hizb revisions reset.
 	/// </summary>
 	bool ShouldReviseQHizb()
 	{
 		return (!finalAyahFinished && (revisionAyahIndex == allAyasToMemorize.Length || 
-		                               ((maxReachedWordsCountInPage - lastFullPageWordCount) > WORDS_PER_QUARTER_HIZB)));
+		                               ((maxReachedWordsCountInPage - lastQHizbWordCount) > WORDS_PER_QUARTER_HIZB)));
 	}
 
 	/// <summary>
@@ -746,7 +747,7 @@ void Start () {
 		{
 			revisionAyahStartIndex = currQuarterHizbStartAyahIndex;
 			revisionAyahEndIndex = Math.Max(currQuarterHizbStartAyahIndex, revisionAyahIndex - 1);
-			lastFullPageWordCount = maxReachedWordsCountInPage;
+			lastQHizbWordCount = maxReachedWordsCountInPage;
 			currQuarterHizbStartAyahIndex = Math.Min(maxReachedAyahIndex, allAyasToMemorize.Length - 1);
 		}
 		
@@ -814,6 +815,9 @@ void Start () {
 			
 			while (myAudioClip.loadState != AudioDataLoadState.Loaded)
 			{
+				// A failed clip is left to OnlinePlayFailCheck.
+				if (myAudioClip.loadState == AudioDataLoadState.Failed)
+					yield break;
 				yield return www;
 			}
 			OnlinePlaySuccess = true;
@@ -834,11 +838,13 @@ void Start () {
 		OnlinePlaySuccess = false;
 		Invoke ("OnlinePlayFailCheck", onlinePlayTimeOut);
 		Debug.Log (GetAyahSoundURL(GetCurrentSuraNumber(), GetCurrentAyaNumber()));
-		var www = new WWW(GetAyahSoundURL(GetCurrentSuraNumber(), GetCurrentAyaNumber()));
+		using var www = new WWW(GetAyahSoundURL(GetCurrentSuraNumber(), GetCurrentAyaNumber()));
 		var myAudioClip = www.GetAudioClip();
 		
 		while (myAudioClip.loadState != AudioDataLoadState.Loaded)
 		{
+			if (myAudioClip.loadState == AudioDataLoadState.Failed)
+				yield break;
 			yield return www;
 		}
 		OnlinePlaySuccess = true;
@@ -905,7 +911,7 @@ void Start () {
 		string finalPath = QuranImagesUtility.GetLocalPathForQuranPageImage (pageNum);
 
 		
-		WWW localFile = new WWW (finalPath);
+		using WWW localFile = new WWW (finalPath);
 		yield return localFile;
 
 		Debug.Log(File.Exists(finalPath) ? "exist" : "not exist");

@@ -331,8 +331,8 @@ public class PostMemorizeManager : MonoBehaviour
 
     void UpdateMemorizeProgressSliderValue()
     {
-        // When the range holds a single aya, this divides 0 by 0 as floats and gives NaN.
-        progressSliderObj.GetComponent<Slider>().value = 1f * currentAyaIndex / (allAyas.Length - 1);
+        // A range of a single aya divides by 1, not 0, so its value is 0 and not NaN.
+        progressSliderObj.GetComponent<Slider>().value = 1f * currentAyaIndex / Math.Max(1, allAyas.Length - 1);
     }
 
     string GetCurrentAyaPrefixNumberAsString()
@@ -795,9 +795,9 @@ public class PostMemorizeManager : MonoBehaviour
         using (var www = new WWW(finalPath))
         {
             var myAudioClip = www.GetAudioClip();
-            // Yield on the request until the clip data is fully loaded. A request that fails never
-            // reaches Loaded, so this loop keeps waiting.
-            while (myAudioClip.loadState != AudioDataLoadState.Loaded)
+            // Yield on the request until the clip data is loaded or has failed. A failed clip plays
+            // nothing, and listening goes on to its next step.
+            while (myAudioClip.loadState != AudioDataLoadState.Loaded && myAudioClip.loadState != AudioDataLoadState.Failed)
             {
                 yield return www;
             }
@@ -1179,7 +1179,7 @@ public class PostMemorizeManager : MonoBehaviour
 
         string finalPath = QuranImagesUtility.GetLocalPathForQuranPageImage(currentPage);
 
-        WWW localFile = new WWW(finalPath);
+        using WWW localFile = new WWW(finalPath);
         yield return localFile;
         Debug.Log(File.Exists(finalPath) ? "exist" : "not exist");
         var texture = localFile.texture;

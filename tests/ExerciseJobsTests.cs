@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -38,7 +39,7 @@ public class ExerciseJobsTests
     static List<string> MemorizeToTheEnd()
     {
         var starts = new List<string>();
-        for (int step = 0; step < 500 && Host.CurrentScene == "Memorize"; step++)
+        for (int step = 0; step < 1000 && Host.CurrentScene == "Memorize"; step++)
         {
             var manager = Game.Active<MemorizeManager>();
             if (!Visible("choicesPanel")) { Game.Do("wait 0.5"); continue; }
@@ -104,6 +105,38 @@ public class ExerciseJobsTests
         OpenItem("ByJuz", 29, "Memorize", 15);
         var starts = MemorizeToTheEnd();
         Assert.InRange(starts.IndexOf("0 QPageRevision"), 0, starts.IndexOf("9 FirstTime"));
+    }
+
+    static void RunSql(string sql, int aya = 0, string text = "")
+    {
+        using (var connection = new SqliteConnection("Data Source=" + QuranDBConnect.QuranDBUnCompressedLocalPath + ";Pooling=False"))
+        {
+            connection.Open();
+            var command = connection.CreateCommand();
+            command.CommandText = sql;
+            command.Parameters.AddWithValue("$aya", aya);
+            command.Parameters.AddWithValue("$text", text);
+            command.ExecuteNonQuery();
+        }
+    }
+
+    [Fact]
+    public void AQuarterHizbIsRevisedWhenItsWordsAreReachedThoughPagesAreRevisedOnTheWay()
+    {
+        TestSetup.EnsureQuranDb();
+        for (int aya = 1; aya <= 6; aya++)
+            RunSql("INSERT INTO verses VALUES (2, $aya, $text)", aya, string.Join(" ", Enumerable.Range(1, 65).Select(i => "كلمة" + i)));
+        try
+        {
+            OpenSura(2, "Memorize");
+            var starts = MemorizeToTheEnd();
+            Assert.Contains("1 FullPageRevision", starts);
+            Assert.Equal("0 QHizbRevision", starts[starts.IndexOf("4 FirstTime") + 1]);
+        }
+        finally
+        {
+            RunSql("DELETE FROM verses WHERE c0sura = 2");
+        }
     }
 
     [Fact]
@@ -213,6 +246,18 @@ public class ExerciseJobsTests
         Assert.Contains(Game.Fix("للآية 3 من السورة 112"), Game.Label("wordMeaningContentLabel"));
         output += Game.Do("wait 4");
         Assert.Equal(new[] { 2, 3, 4, 1 }, PlayedAyas(output));
+
+        var served = RecitersUtility.recitersBaseURL;
+        RecitersUtility.recitersBaseURL = "http://www.everyayah.com/";
+        try
+        {
+            output = Game.Do("key Escape", "wait 0.2", "call MemNavItemChoicesManager.ListeningButtonTapped", "wait 0.2");
+            Assert.Contains(2, PlayedAyas(output));
+        }
+        finally
+        {
+            RecitersUtility.recitersBaseURL = served;
+        }
     }
 
     [Fact]
