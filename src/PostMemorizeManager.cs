@@ -155,7 +155,7 @@ public class PostMemorizeManager : MonoBehaviour
         // of its first aya.
         cumulativeIndexforFirstAya = AppUtility.AyaCumulativeIndexForAyaInfo(allAyas[0].ayaInfo);
 
-        goldColor = new Color(0.85490196f, 0.61568627f, 0.0f);
+        goldColor = new Color(218.0f/255.0f, 157.0f/255.0f, 0.0f/255.0f);
 
         if (PlayerPrefsHelper.GetAppRunCount() <= 16 && selectedPostMemorizeType == PostMemorizeType.MemorizeTest)
         {
@@ -364,7 +364,7 @@ public class PostMemorizeManager : MonoBehaviour
         else
         {
             AppUtility.SetAyaLabelHelperText(prevAyaLabelHelper, GetPreviousAyaText(), GetPreviousAyaNumber());
-            prevAyaLabelHelper.SetColor(new Color(0.89411765f, 0.64705884f, 1.0f));
+            prevAyaLabelHelper.SetColor(new Color(228.0f/255.0f, 165.0f/255.0f, 1.0f));
         }
 
         //adjust y offset
