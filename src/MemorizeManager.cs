@@ -156,9 +156,9 @@ void Start () {
 			reciterNameLabelObj.GetComponent<CYVEVEXLabelHelper> ().SetUnicodeText ("");
 		}
 
-		choicesPanelStartPosition = new Vector3(choicesPanel.GetComponent<RectTransform>().localPosition.x, choicesPanel.GetComponent<RectTransform>().localPosition.y, choicesPanel.GetComponent<RectTransform>().localPosition.z);
-		currentSpeedPanelStartPosition = new Vector3(currentSpeedPanel.GetComponent<RectTransform>().localPosition.x, currentSpeedPanel.GetComponent<RectTransform>().localPosition.y, currentSpeedPanel.GetComponent<RectTransform>().localPosition.z);
-		currentAyaPanelStartPosition = new Vector3(currAyaContentsPanel.GetComponent<RectTransform>().localPosition.x, currAyaContentsPanel.GetComponent<RectTransform>().localPosition.y, currAyaContentsPanel.GetComponent<RectTransform>().localPosition.z);
+		choicesPanelStartPosition = choicesPanel.GetComponent<RectTransform>().localPosition;
+		currentSpeedPanelStartPosition = currentSpeedPanel.GetComponent<RectTransform>().localPosition;
+		currentAyaPanelStartPosition = currAyaContentsPanel.GetComponent<RectTransform>().localPosition;
 		ayaContentLabelHelper.SetColor(new Color(GameManager.Instance().currentUserInfo.CurrentAyaColorR, GameManager.Instance().currentUserInfo.CurrentAyaColorG, GameManager.Instance().currentUserInfo.CurrentAyaColorB));
 
 		

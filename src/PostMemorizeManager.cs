@@ -143,13 +143,10 @@ public class PostMemorizeManager : MonoBehaviour
         currAyaContentLabelHelper.SetColor(new Color(GameManager.Instance().currentUserInfo.CurrentAyaColorR, GameManager.Instance().currentUserInfo.CurrentAyaColorG, GameManager.Instance().currentUserInfo.CurrentAyaColorB));
 
         currentAyaPanelStartPosition = currAyaContentsPanel.GetComponent<RectTransform>().localPosition;
-        currentAyaPanelStartPosition = new Vector3(currentAyaPanelStartPosition.x, currentAyaPanelStartPosition.y, currentAyaPanelStartPosition.z);
 
         questionsPanelStartPosition = questionPanel.GetComponent<RectTransform>().localPosition;
-        questionsPanelStartPosition = new Vector3(questionsPanelStartPosition.x, questionsPanelStartPosition.y, questionsPanelStartPosition.z);
 
         listeningOptionsPanelStartPosition = listeningOptionsPanelObj.GetComponent<RectTransform>().localPosition;
-        listeningOptionsPanelStartPosition = new Vector3(listeningOptionsPanelStartPosition.x, listeningOptionsPanelStartPosition.y, listeningOptionsPanelStartPosition.z);
 
         // Results are stored by cumulative aya index, which means the range index plus the index
         // of its first aya.
@@ -1183,7 +1180,7 @@ public class PostMemorizeManager : MonoBehaviour
         yield return localFile;
         Debug.Log(File.Exists(finalPath) ? "exist" : "not exist");
         var texture = localFile.texture;
-        var sprite = Sprite.Create(texture as Texture2D, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
 
         quranPagePreviewImageObj.GetComponent<Image>().sprite = sprite;
         quranPagePreviewPanelObj.SetActive(true);
