@@ -212,9 +212,8 @@ public static class AppUtility {
 
 	public static string GetTafseerFinalStringForSuraAya(int sura, int aya)
 	{
-		string res = "";
 		AyaTafseer ayaTafseer = GameManager.Instance().quranDB.GetTafseerForAya(sura, aya);
-		return (res + QuranArrayHelper.SURA_NAMES_AR[sura-1] + " ( " + aya.ToString() + " ) \n " + " } " + GameManager.Instance().quranDB.GetAyahTextForAyah(sura, aya) + " { \n \n " + ayaTafseer.tafseer);
+		return (QuranArrayHelper.SURA_NAMES_AR[sura-1] + " ( " + aya.ToString() + " ) \n " + " } " + GameManager.Instance().quranDB.GetAyahTextForAyah(sura, aya) + " { \n \n " + ayaTafseer.tafseer);
 	}
 
 	public static string GetCurrentTafseerTitle()

@@ -11,8 +11,6 @@ public static class DateTimeUtility {
 		string[] months = new string[]{ "محرم", "صفر", "ربيع الأول", "ربيع الثاني", "جمادي الأولى", "جمادي الآخرة", "رجب", "شعبان", "رمضان", "شوال", "ذو القعدة", "ذو الحجة" };
 		// ar-SA formats dates with its default Hijri calendar; ar-AE gives Gregorian.
 		DateTimeFormatInfo dtinf = CultureInfo.CreateSpecificCulture(Calendar == "Hijri" ? "ar-SA" : "ar-AE").DateTimeFormat;
-		dtinf.ShortDatePattern = "dddd";
-		// Only the last assignment takes effect; the "dddd" value is overwritten at once.
 		dtinf.ShortDatePattern = "d";
 		day = DateConv.Date.ToString(dtinf).Split(charSplitter)[0];
 		if (Calendar == "Gregorian")

@@ -140,8 +140,8 @@ public class MemorizeNavigationItemSceneManager : MonoBehaviour {
 
 		// In daily plan mode each item also has a day header, so the height is reserved for about
 		// 2.1 rows per item.
-		int multFactor = (GameManager.Instance().categorizeType == CategorizeType.ByDailyPlan) ? (int)(numNavItems * 2.1f) : (int)(numNavItems * 1.0f);
-		float verticalPanelHeight = (float)(multFactor) * (navItemButtonHeight + navigationItemsPanelObj.GetComponent<UnityEngine.UI.VerticalLayoutGroup>().spacing);
+		int multFactor = (GameManager.Instance().categorizeType == CategorizeType.ByDailyPlan) ? (int)(numNavItems * 2.1f) : numNavItems;
+		float verticalPanelHeight = multFactor * (navItemButtonHeight + navigationItemsPanelObj.GetComponent<UnityEngine.UI.VerticalLayoutGroup>().spacing);
 
 		// Changing height of the InnerVerticalLayoutPanel so we can scroll the content
 		navItemsRectTransInstance.sizeDelta = 

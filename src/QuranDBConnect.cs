@@ -94,7 +94,7 @@ public class QuranDBConnect
 
 			result[i].ayaInfo.suraNumber = Convert.ToInt32(ayahsTable[i]["c0sura"]);
 			result[i].ayaInfo.ayaNumber = Convert.ToInt32(ayahsTable[i]["c1ayah"]);
-			result[i].ayaText = ayahsTable[i]["c2text"].ToString();;
+			result[i].ayaText = ayahsTable[i]["c2text"].ToString();
 		
 		}
 		return result;

@@ -148,8 +148,7 @@ public class UserSettingsManager : MonoBehaviour
 	void UpdateTimeValueLabel()
 	{
 		// update time
-		int time = 10; //min
-		time = MemorizeSpeedManager.GetMemorizeTimeForCurrentSpeed();
+		int time = MemorizeSpeedManager.GetMemorizeTimeForCurrentSpeed(); //min
 
 		string min;
 		// Arabic number agreement: a dual form for 2, a plural form for 3 to 10, and a singular
