@@ -227,12 +227,12 @@ public class MemorizeNavigationItemSceneManager : MonoBehaviour {
 		// Progress is recalculated from the current user results each time an item is created, not
 		// cached.
 		allNavigationItems[currentNavItemIndex].CalculateMemorizeAndUnderstandingLevels();
-		GameObject theItemInstance2 = 
+		GameObject navItemInstance = 
 			(GameObject)Instantiate(navigationItemPrefab);
 
-		GameObject navItemButtonObj = theItemInstance2.GetComponent<MemorizeNavItemButtonManager>().titleButton;
-		GameObject memorizeLevelValueLableObj = theItemInstance2.GetComponent<MemorizeNavItemButtonManager>().memorizeLevelValueLabel;
-		GameObject understandingLevelValueLableObj = theItemInstance2.GetComponent<MemorizeNavItemButtonManager>().understandingLevelValueLabel;
+		GameObject navItemButtonObj = navItemInstance.GetComponent<MemorizeNavItemButtonManager>().titleButton;
+		GameObject memorizeLevelValueLableObj = navItemInstance.GetComponent<MemorizeNavItemButtonManager>().memorizeLevelValueLabel;
+		GameObject understandingLevelValueLableObj = navItemInstance.GetComponent<MemorizeNavItemButtonManager>().understandingLevelValueLabel;
 
 		navItemButtonObj.GetComponent<CYVEVEXButtonHelper>().SetTitleUnicodeText(allNavigationItems[currentNavItemIndex].Title);
 		memorizeLevelValueLableObj.GetComponent<UnityEngine.UI.Text>().text =
@@ -240,14 +240,14 @@ public class MemorizeNavigationItemSceneManager : MonoBehaviour {
 		understandingLevelValueLableObj.GetComponent<UnityEngine.UI.Text>().text =
 			System.Convert.ToString((int)(allNavigationItems[currentNavItemIndex].UnderstandingLevel * 100.0f)) + "%";
 
-		theItemInstance2.GetComponent<MemorizeNavItemButtonManager>().memorizeLevelBrightBgImageObj
+		navItemInstance.GetComponent<MemorizeNavItemButtonManager>().memorizeLevelBrightBgImageObj
 			.SetActive(allNavigationItems[currentNavItemIndex].MemorizeLevel >= 0.5f);
-		theItemInstance2.GetComponent<MemorizeNavItemButtonManager>().memorizeLevelDarkBgImageObj
+		navItemInstance.GetComponent<MemorizeNavItemButtonManager>().memorizeLevelDarkBgImageObj
 			.SetActive(allNavigationItems[currentNavItemIndex].MemorizeLevel < 0.5f);
 
-		theItemInstance2.GetComponent<MemorizeNavItemButtonManager>().understandLevelBrightBgImageObj
+		navItemInstance.GetComponent<MemorizeNavItemButtonManager>().understandLevelBrightBgImageObj
 			.SetActive(allNavigationItems[currentNavItemIndex].UnderstandingLevel >= 0.5f);
-		theItemInstance2.GetComponent<MemorizeNavItemButtonManager>().understandLevelDarkBgImageObj
+		navItemInstance.GetComponent<MemorizeNavItemButtonManager>().understandLevelDarkBgImageObj
 			.SetActive(allNavigationItems[currentNavItemIndex].UnderstandingLevel < 0.5f);
 
 		memorizeLevelValueLableObj.GetComponent<UnityEngine.UI.Text>().color = 
@@ -255,7 +255,7 @@ public class MemorizeNavigationItemSceneManager : MonoBehaviour {
 		understandingLevelValueLableObj.GetComponent<UnityEngine.UI.Text>().color = 
 			GetMarkColor(allNavigationItems[currentNavItemIndex].UnderstandingLevel);
 
-		theItemInstance2.transform.SetParent(navigationItemsPanelObj.transform);
+		navItemInstance.transform.SetParent(navigationItemsPanelObj.transform);
 
 		// The button name carries the item index, and OnClick parses it back to find the item.
 		navItemButtonObj.name = currentNavItemIndex.ToString();

@@ -4,7 +4,7 @@ using System.IO;
 
 public static class QuranImagesUtility
 {
-	public static string quranPageImagesBaseURL320 =  "http://storage.example/strg/quran_pages/width_1024_optimized/";
+	public static string quranPageImagesBaseURL =  "http://storage.example/strg/quran_pages/width_1024_optimized/";
 
 	public static string GetQuranPagePreviewFileName( int pageNumber) {
 		string previewName = "page";
@@ -40,7 +40,7 @@ public static class QuranImagesUtility
 	}
 
 	public static string GetURLForQuranPageImage(int pageNumber) {
-		return quranPageImagesBaseURL320 + GetQuranPagePreviewFileName(pageNumber);
+		return quranPageImagesBaseURL + GetQuranPagePreviewFileName(pageNumber);
 	}
 	
 	public static void CreateMissingDirectoriesForQuranImages() {

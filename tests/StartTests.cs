@@ -43,8 +43,8 @@ public class StartTests
         var images = QuranImagesUtility.GetQuranImagesDirectoryPath();
         Directory.CreateDirectory(images);
         for (int page = 3; page <= 604; page++) File.WriteAllText(Path.Combine(images, QuranImagesUtility.GetQuranPagePreviewFileName(page)), "kept");
-        var served = QuranImagesUtility.quranPageImagesBaseURL320;
-        QuranImagesUtility.quranPageImagesBaseURL320 = "file://" + TestSetup.NewDataDir() + "/";
+        var served = QuranImagesUtility.quranPageImagesBaseURL;
+        QuranImagesUtility.quranPageImagesBaseURL = "file://" + TestSetup.NewDataDir() + "/";
         try
         {
             var output = Game.Do("call QuranImageDownloader.StartDownload", "wait 1");
@@ -52,7 +52,7 @@ public class StartTests
         }
         finally
         {
-            QuranImagesUtility.quranPageImagesBaseURL320 = served;
+            QuranImagesUtility.quranPageImagesBaseURL = served;
         }
         Assert.Contains("scene Splash", Game.Do("call QuranImageDownloader.StartDownload", "wait 1"));
         Assert.Equal(0x89, File.ReadAllBytes(Path.Combine(images, "page002.png")).First());
