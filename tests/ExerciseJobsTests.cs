@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 8 to 11: memorize, memorize test, understanding test and listening, on the sample suras.</summary>
+/// <summary>Memorize, memorize test, understanding test and listening, on the sample suras.</summary>
 public class ExerciseJobsTests
 {
     static void OpenSura(int sura, string exercise, int speed = 28)

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 and 3 to 7 and 15: main menu, about, users, navigation lists, daily plan, item choices, side menu and back key.</summary>
+/// <summary>Main menu, about, users, navigation lists, daily plan, item choices, side menu and back key.</summary>
 public class NavigationJobsTests
 {
     static void Open(string scene)

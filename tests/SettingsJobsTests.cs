@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 12 to 14: user settings with the plan selection, select reciter, reciter downloads.</summary>
+/// <summary>User settings with the plan selection, select reciter, reciter downloads.</summary>
 public class SettingsJobsTests
 {
     static void Set(string obj, string member, string value, string handler)
